@@ -45,6 +45,7 @@ public class Store : MonoBehaviour, IStoreListener
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
+        OnPurchased();
         return PurchaseProcessingResult.Complete;
     }
 
