@@ -244,7 +244,7 @@ public class Painter : MonoBehaviour
         if (!selectedColorButtonHistory.Contains(button))
         {
             selectedColorButtonHistory.Add(button);
-            selectedColorButtonHistoryIndex = selectedColorButtonHistory.Count;
+            selectedColorButtonHistoryIndex = selectedColorButtonHistory.Count - 1;
         }
 
         picker = false;
