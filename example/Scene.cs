@@ -183,8 +183,8 @@ public class Scene
         var button = GameObject.Find(name)?.GetComponent<Button>();
         if (button == null || !button.interactable)
             return;
-        if (button.GetComponent<Coloring>() != null)
-            app.ButtonColoring(button.GetComponent<Coloring>());
+        if (button.GetComponent<Coloring>() is Coloring coloring)
+            app.ButtonColoring(coloring);
         else if (name.StartsWith("ColorButton"))
             painter.ButtonColor(button);
         else
