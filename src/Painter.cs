@@ -123,6 +123,7 @@ public class Painter : MonoBehaviour
                                 step.x = (int)pixelUV.x;
                                 step.y = (int)pixelUV.y;
 
+                                steps.RemoveRange(currentStep + 1, steps.Count - currentStep - 1);
                                 steps.Add(step);
 
                                 currentStep = steps.Count - 1;
@@ -145,6 +146,7 @@ public class Painter : MonoBehaviour
     private void ResetSteps()
     {
         steps = new List<Step>();
+        currentStep = -1;
         buttonUndo.interactable = false;
         buttonRedo.interactable = false;
     }

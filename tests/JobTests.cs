@@ -163,6 +163,16 @@ public class JobTests
         Assert.Equal(White, At(Back, 12, 25));
         Assert.EndsWith("undo yes | redo no", scene.Run("press Redo"));
         Assert.Equal(ButtonColor(34), At(Back, 12, 25));
+
+        // A fill after an undo drops the undone step, so undo goes back to the fill before it.
+        scene.Run("press ColorButton5");
+        scene.Run("click");
+        scene.Run("press Undo");
+        scene.Run("press ColorButton60");
+        scene.Run("click");
+        scene.Run("press Undo");
+        Assert.EndsWith("undo no | redo yes", scene.Run("press Undo"));
+        Assert.Equal(White, At(Back, 12, 25));
     }
 
     [Fact]
