@@ -44,7 +44,7 @@ public class Painter : MonoBehaviour
     {
         pixels = new Dictionary<Renderer, Color32[]>();
 
-        var renderers = GetComponentsInChildren<MeshRenderer>();
+        var renderers = GetComponentsInChildren<MeshRenderer>(true);
 
         foreach (var renderer in renderers)
         {

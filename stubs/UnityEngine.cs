@@ -81,13 +81,12 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
 
-        // Searches this object, and of its children only the active ones.
-        public T[] GetComponentsInChildren<T>() where T : Component
+        // Searches this object and its children, the inactive ones only when asked.
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
         {
-            var found = gameObject.components.OfType<T>().ToList();
+            var found = includeInactive || gameObject.activeInHierarchy ? gameObject.components.OfType<T>().ToList() : new List<T>();
             foreach (var child in transform.children)
-                if (child.gameObject.activeSelf)
-                    found.AddRange(child.GetComponentsInChildren<T>());
+                found.AddRange(child.GetComponentsInChildren<T>(includeInactive));
             return found.ToArray();
         }
 

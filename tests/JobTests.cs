@@ -95,6 +95,8 @@ public class JobTests
         scene.Run("wait 4");
         Open("House");
         Assert.False(Front.gameObject.activeSelf);
+        FillBack();
+        Assert.Equal(ButtonColor(34), At(Back, 12, 25));
     }
 
     [Fact]
