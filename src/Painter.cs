@@ -267,6 +267,9 @@ public class Painter : MonoBehaviour
 
     public void ButtonUndo()
     {
+        if (filling)
+            return;
+
         var step = steps[currentStep];
 
         ApplyStep(step, step.colorFrom);
@@ -280,6 +283,9 @@ public class Painter : MonoBehaviour
 
     public void ButtonRedo()
     {
+        if (filling)
+            return;
+
         currentStep += 1;
 
         var step = steps[currentStep];
@@ -303,11 +309,16 @@ public class Painter : MonoBehaviour
 
         var tex = step.renderer.material.mainTexture as Texture2D;
 
+        filling = true;
         this.StartCoroutineAsync(Fill(tex, tex.width, tex.height, col, (int)step.x, (int)step.y, color));
     }
 
     public void ButtonClear()
     {
+        if (filling)
+            return;
+
+        filling = true;
         this.StartCoroutineAsync(ClearTextures());
     }
 
@@ -342,6 +353,7 @@ public class Painter : MonoBehaviour
         }
 
         ResetSteps();
+        filling = false;
     }
 
     public void SelectPreviousColor(int add)
