@@ -67,12 +67,12 @@ public class Painter : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        var headRotation = GvrArmModel.Instance.pointerRotation * Vector3.forward;
+        var pointerDirection = GvrArmModel.Instance.pointerRotation * Vector3.forward;
 
 
         RaycastHit hit;
 
-        var ray = new Ray(GvrArmModel.Instance.pointerPosition, headRotation);
+        var ray = new Ray(GvrArmModel.Instance.pointerPosition, pointerDirection);
 
         for (var i = 8; i < 11; i++)
         {
@@ -82,9 +82,9 @@ public class Painter : MonoBehaviour
                 continue;
 
             var renderer = hit.transform.GetComponent<Renderer>();
-            var Meshcollider = hit.collider as MeshCollider;
+            var meshCollider = hit.collider as MeshCollider;
             if (renderer == null || renderer.sharedMaterial == null ||
-                renderer.sharedMaterial.mainTexture == null || Meshcollider == null)
+                renderer.sharedMaterial.mainTexture == null || meshCollider == null)
                 continue;
 
             var tex = renderer.material.mainTexture as Texture2D;
@@ -171,9 +171,7 @@ public class Painter : MonoBehaviour
             if (px < width && px > 0 && py < height && py > 0)
             {
                 // check if pixel is black
-                bool shouldFill = false;
-
-                shouldFill = (Color)pix[py * width + px] != Color.black;
+                bool shouldFill = (Color)pix[py * width + px] != Color.black;
 
                 if (shouldFill && !fill[px, py])
                 {
@@ -310,7 +308,7 @@ public class Painter : MonoBehaviour
         var tex = step.renderer.material.mainTexture as Texture2D;
 
         filling = true;
-        this.StartCoroutineAsync(Fill(tex, tex.width, tex.height, col, (int)step.x, (int)step.y, color));
+        this.StartCoroutineAsync(Fill(tex, tex.width, tex.height, col, step.x, step.y, color));
     }
 
     public void ButtonClear()
