@@ -14,34 +14,34 @@ public class ColorPalette : MonoBehaviour {
 
     private void LoadColors()
     {
-        float l1 = 19;
-        float l2 = 6;
+        float columns = 19;
+        float rows = 6;
 
-        Color[,] colors = new Color[(int)l1, (int)l2];
+        Color[,] colors = new Color[(int)columns, (int)rows];
 
-        for (int i = 0; i < l1; i++)
-            colors[i, 0] = Color.HSVToRGB(0, 0, 1f * i / l1 + 0.1f);
+        for (int i = 0; i < columns; i++)
+            colors[i, 0] = Color.HSVToRGB(0, 0, 1f * i / columns + 0.1f);
 
-        for (int i = 0; i < l1; i++)
-            colors[i, 1] = Color.HSVToRGB(1f * i / l1, 0.33f, 1f);
+        for (int i = 0; i < columns; i++)
+            colors[i, 1] = Color.HSVToRGB(1f * i / columns, 0.33f, 1f);
 
-        for (int j = 2; j < l2; j++)
+        for (int j = 2; j < rows; j++)
         {
-            for (int i = 0; i < l1; i++)
+            for (int i = 0; i < columns; i++)
             {
-                colors[i, j] = Color.HSVToRGB(1f * i / l1, 1, 1f * (l2 - j + 2) / l2);
+                colors[i, j] = Color.HSVToRGB(1f * i / columns, 1, 1f * (rows - j + 2) / rows);
             }
         }
 
-        int col = 0;
+        int index = 0;
 
-        for (int j = 0; j < l2; j++)
+        for (int j = 0; j < rows; j++)
         {
-            for (int i = 0; i < l1; i++)
+            for (int i = 0; i < columns; i++)
             {
                 var button = Instantiate(buttonColor);
-                button.name = "ColorButton" + (col);
-                col += 1;
+                button.name = "ColorButton" + index;
+                index += 1;
 
                 var normal = button.colors;
                 normal.normalColor = colors[i, j];
