@@ -35,9 +35,9 @@ public class Coloring : MonoBehaviour
             var img = images[i] as Texture2D;
 
             var bytes = img.EncodeToPNG();
-            var filePath = FileName(i);
-            File.WriteAllBytes(saveFolder + filePath, bytes);
-            Debug.Log("Coloring saved to " + saveFolder + filePath);
+            var fileName = FileName(i);
+            File.WriteAllBytes(saveFolder + fileName, bytes);
+            Debug.Log("Coloring saved to " + saveFolder + fileName);
         }
     }
 
@@ -48,11 +48,11 @@ public class Coloring : MonoBehaviour
 
     private Texture2D Load(int index)
     {
-        var path = FileName(index);
+        var fileName = FileName(index);
 
-        if (File.Exists(saveFolder + path))
+        if (File.Exists(saveFolder + fileName))
         {
-            var fileData = File.ReadAllBytes(saveFolder + path);
+            var fileData = File.ReadAllBytes(saveFolder + fileName);
             var tex = new Texture2D(2, 2);
             tex.LoadImage(fileData);
             tex.wrapMode = TextureWrapMode.Repeat;
@@ -65,17 +65,15 @@ public class Coloring : MonoBehaviour
 
     public Texture[] GetImages()
     {
-        var tex = images;
-
         for (var i = 0; i < images.Length; i++)
         {
             var img = Load(i);
 
             if (img != null)
-                tex[i] = img;
+                images[i] = img;
         }
 
-        return tex;
+        return images;
     }
 
 }
